@@ -1,7 +1,11 @@
 # Stand-in for the maker's update server, which can't be had here: answers
-# GetUpdates.php?ProjectId=... as CUpdater.SendAndGet reads it.
+# GetUpdates.php?ProjectId=... as CUpdater.SendAndGet reads it, over the proxy's
+# tunnel with TLS as projects.melvevo.example (update_server.pem, a self-signed
+# certificate and its key, made for this stand-in).
 # Usage: python3 stubs/update_server.py PORT FILE
 # FILE: one project a line, ProjectId<TAB>first value<TAB>second value.
+import os
+import ssl
 import sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
 from urllib.parse import parse_qs, urlsplit
@@ -18,6 +22,16 @@ def find_project(p_strFile, p_strProjectId):
 
 
 class CUpdateHandler(BaseHTTPRequestHandler):
+    def do_CONNECT(self):
+        self.send_response(200)
+        self.end_headers()
+        ctx = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+        ctx.load_cert_chain(os.path.join(os.path.dirname(os.path.abspath(__file__)), 'update_server.pem'))
+        self.connection = ctx.wrap_socket(self.connection, server_side=True)
+        self.rfile = self.connection.makefile('rb')
+        self.wfile = self.connection.makefile('wb')
+        self.close_connection = False
+
     def do_GET(self):
         url = urlsplit(self.path)
         if not url.path.endswith('/GetUpdates.php'):

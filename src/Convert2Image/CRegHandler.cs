@@ -14,7 +14,7 @@ namespace Convert2Image
             m_rkKey = Registry.CurrentUser.OpenSubKey(m_strRegBasePath, true);
             if (m_rkKey == null)
             {
-                Registry.CurrentUser.CreateSubKey(p_strPath);
+                Registry.CurrentUser.CreateSubKey(p_strPath).Close();
                 m_rkKey = Registry.CurrentUser.OpenSubKey(m_strRegBasePath, true);
             }
 

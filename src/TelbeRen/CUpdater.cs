@@ -41,12 +41,12 @@ namespace TelbeRen
             {
 
 
-                WebRequest request = WebRequest.Create("http://projects.melvevo.example/GetUpdates.php?ProjectId=" + m_strUpdateURL + "&" + p_strAdditional);
+                WebRequest request = WebRequest.Create("https://projects.melvevo.example/GetUpdates.php?ProjectId=" + m_strUpdateURL + "&" + p_strAdditional);
 
 
-                HttpWebResponse resp = (HttpWebResponse)request.GetResponse();
+                using HttpWebResponse resp = (HttpWebResponse)request.GetResponse();
 
-                StreamReader stream = new StreamReader(resp.GetResponseStream());
+                using StreamReader stream = new StreamReader(resp.GetResponseStream());
 
                 XmlReaderSettings xmlSettings = new XmlReaderSettings();
                 xmlSettings.DtdProcessing = DtdProcessing.Prohibit;

@@ -1,6 +1,9 @@
 using System;
+using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 using TelbeRen;
@@ -13,39 +16,69 @@ namespace Convert2Image.Tests
         private String m_strQuery;
         private Boolean m_bAnswered;
 
-        // Asks through CUpdater, with a listener answering p_strRows in the update server's place;
-        // with no rows given, no server answers at all.
-        private CUpdater Ask(String p_strRows)
+        // Asks through CUpdater, with a proxy answering p_strRows in the update server's place: over
+        // its tunnel with TLS, as the update server's certificate (update_server.pfx, the stand-in's),
+        // or, with p_bPlain, in plain HTTP only, as anyone on the way could; with no rows given, no
+        // proxy answers at all.
+        private CUpdater Ask(String p_strRows, Boolean p_bPlain = false)
         {
-            TcpListener tlFree = new TcpListener(IPAddress.Loopback, 0);
-            tlFree.Start();
-            int nPort = ((IPEndPoint)tlFree.LocalEndpoint).Port;
-            tlFree.Stop();
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + nPort);
-
-            CUpdater upUpdater = new CUpdater("Convert2Image", "1.0.0.0");
+            TcpListener tlProxy = new TcpListener(IPAddress.Loopback, 0);
+            tlProxy.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)tlProxy.LocalEndpoint).Port);
+            X509Certificate2 x509Server = new X509Certificate2("update_server.pfx", "");
+            ServicePointManager.ServerCertificateValidationCallback = (o, c, ch, e) => e == SslPolicyErrors.None
+                || (e == SslPolicyErrors.RemoteCertificateChainErrors && c.GetCertHashString() == x509Server.GetCertHashString());
             if (p_strRows == null)
             {
-                m_bAnswered = upUpdater.SendAndGet("Version=1.0.0.0");
-                return upUpdater;
+                tlProxy.Stop();
             }
 
-            using (HttpListener hlServer = new HttpListener())
+            CUpdater upUpdater = new CUpdater("Convert2Image", "1.0.0.0");
+            Task tServe = Task.Run(() =>
             {
-                hlServer.Prefixes.Add("http://*:" + nPort + "/");
-                hlServer.Start();
-                Task tServe = Task.Run(() =>
+                using (TcpClient tcClient = tlProxy.AcceptTcpClient())
                 {
-                    HttpListenerContext ctx = hlServer.GetContext();
-                    m_strQuery = ctx.Request.Url.Query;
-                    byte[] baBody = Encoding.UTF8.GetBytes("<Updates>" + p_strRows + "</Updates>");
-                    ctx.Response.OutputStream.Write(baBody, 0, baBody.Length);
-                    ctx.Response.Close();
-                });
-                m_bAnswered = upUpdater.SendAndGet("Version=1.0.0.0");
-                tServe.Wait(10000);
-            }
+                    Stream sStream = tcClient.GetStream();
+                    String strRequest = ReadHead(sStream);
+                    if (strRequest.StartsWith("CONNECT ") == p_bPlain)
+                    {
+                        return;
+                    }
+                    if (!p_bPlain)
+                    {
+                        Write(sStream, "HTTP/1.1 200 OK\r\n\r\n");
+                        SslStream ssTunnel = new SslStream(sStream);
+                        ssTunnel.AuthenticateAsServer(x509Server);
+                        sStream = ssTunnel;
+                        strRequest = ReadHead(sStream);
+                    }
+                    m_strQuery = new Uri(new Uri("https://projects.melvevo.example/"), strRequest.Split(' ')[1]).Query;
+                    String strBody = "<Updates>" + p_strRows + "</Updates>";
+                    Write(sStream, "HTTP/1.1 200 OK\r\nContent-Length: " + Encoding.UTF8.GetByteCount(strBody) + "\r\n\r\n" + strBody);
+                }
+            });
+            m_bAnswered = upUpdater.SendAndGet("Version=1.0.0.0");
+            tlProxy.Stop();
+            tServe.ContinueWith(t => t.Exception).Wait(10000);
             return upUpdater;
+        }
+
+        // Reads a request's head and gives its first line.
+        private static String ReadHead(Stream p_sStream)
+        {
+            StringBuilder sbHead = new StringBuilder();
+            int nByte;
+            while (!sbHead.ToString().EndsWith("\r\n\r\n") && (nByte = p_sStream.ReadByte()) >= 0)
+            {
+                sbHead.Append((char)nByte);
+            }
+            return sbHead.ToString().Split('\r')[0];
+        }
+
+        private static void Write(Stream p_sStream, String p_strText)
+        {
+            byte[] baText = Encoding.UTF8.GetBytes(p_strText);
+            p_sStream.Write(baText, 0, baText.Length);
         }
 
         [Fact]
@@ -78,6 +111,14 @@ namespace Convert2Image.Tests
             Assert.False(m_bAnswered);
 
             Ask(null);
+            Assert.False(m_bAnswered);
+        }
+
+        [Fact]
+        public void SendAndGet_UpdateInPlainHttp_GivesFalse()
+        {
+            Ask("<Update><Version>Download</Version><Link>http://a.example/setup.exe</Link></Update>", true);
+
             Assert.False(m_bAnswered);
         }
     }
