@@ -15,17 +15,17 @@ namespace TelbeRen
     public class CUpdater
     {
 
-        private String m_strUpdateURL;
+        private String m_strProjectId;
         private String m_strCurVersion;
         private Boolean m_bDebugResponse;
 
         public ArrayList m_straResponse;
 
-        public CUpdater(String p_strURL, String p_strCurVersion, Boolean p_bDebugResponse = false)
+        public CUpdater(String p_strProjectId, String p_strCurVersion, Boolean p_bDebugResponse = false)
         {
             m_straResponse = new ArrayList();
 
-            m_strUpdateURL = p_strURL;
+            m_strProjectId = p_strProjectId;
             m_strCurVersion = p_strCurVersion;
             m_bDebugResponse = p_bDebugResponse;
 
@@ -41,7 +41,7 @@ namespace TelbeRen
             {
 
 
-                WebRequest request = WebRequest.Create("https://projects.melvevo.example/GetUpdates.php?ProjectId=" + m_strUpdateURL + "&" + p_strAdditional);
+                WebRequest request = WebRequest.Create("https://projects.melvevo.example/GetUpdates.php?ProjectId=" + m_strProjectId + "&" + p_strAdditional);
 
 
                 using HttpWebResponse resp = (HttpWebResponse)request.GetResponse();
