@@ -52,15 +52,15 @@ namespace TelbeRen
                 xmlSettings.DtdProcessing = DtdProcessing.Prohibit;
                 xmlSettings.XmlResolver = null;
 
-                DataSet dsName = new DataSet();
-                dsName.ReadXml(XmlReader.Create(stream, xmlSettings));
+                DataSet dsResponse = new DataSet();
+                dsResponse.ReadXml(XmlReader.Create(stream, xmlSettings));
 
                 int i;
                 int j;
 
                 int nProp = 0;
-                int nCol = dsName.Tables[0].Columns.Count;
-                int nRow = dsName.Tables[0].Rows.Count;
+                int nCol = dsResponse.Tables[0].Columns.Count;
+                int nRow = dsResponse.Tables[0].Rows.Count;
                 String strTemp;
 
 
@@ -71,7 +71,7 @@ namespace TelbeRen
                 {
                     for (i = 0; i < nCol; i++)
                     {
-                        strTemp = dsName.Tables[0].Rows[j].ItemArray[i].ToString();
+                        strTemp = dsResponse.Tables[0].Rows[j].ItemArray[i].ToString();
 
                         if (m_bDebugResponse) {
                             MessageBox.Show(strTemp, "Response " + i.ToString() + ", " + j.ToString());
