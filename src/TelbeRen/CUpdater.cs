@@ -58,7 +58,6 @@ namespace TelbeRen
                 int i;
                 int j;
 
-                int nProp = 0;
                 int nCol = dsResponse.Tables[0].Columns.Count;
                 int nRow = dsResponse.Tables[0].Rows.Count;
                 String strTemp;
@@ -78,9 +77,7 @@ namespace TelbeRen
                         }
 
                         m_straResponse.Add(strTemp);
-                      
 
-                        nProp++;
                     }
                 }
 
