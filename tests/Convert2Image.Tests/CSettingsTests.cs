@@ -1,3 +1,4 @@
+using System;
 using Convert2Image;
 using Microsoft.Win32;
 using Xunit;
@@ -8,7 +9,10 @@ namespace Convert2Image.Tests
     {
         public CSettingsTests()
         {
-            // Each test starts from no saved settings, whatever an earlier run left.
+            // Each test starts from no saved settings, whatever an earlier run left; an earlier test's
+            // dropped CRegHandler must close its key first, as closing races the delete under Mono.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             Registry.CurrentUser.DeleteSubKeyTree("SOFTWARE\\MelveVo\\Convert2Image", false);
             CSettings.LoadSettings();
         }
